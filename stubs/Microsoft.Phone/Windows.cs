@@ -138,7 +138,7 @@ namespace System.Windows
         public static void LoadComponent(object component, Uri resourceLocator)
         {
             string[] parts = resourceLocator.OriginalString.TrimStart('/').Split(";component/");
-            Xaml.Load(component, Xaml.Read(Assembly.Load(parts[0]), parts[1]));
+            Xaml.Load(component, Xaml.Read(Assembly.Load(parts[0]), parts[1]), component);
         }
     }
 }

@@ -29,12 +29,8 @@ namespace System.Windows
             }
         }
 
-        internal static void Load(object root, XElement element)
-        {
-            Fill(root, element, root);
-        }
-
-        private static void Fill(object o, XElement element, object root)
+        // Sets the attributes and children of the element on o; names and events refer to the root's.
+        internal static void Load(object o, XElement element, object root)
         {
             Type type = o.GetType();
             foreach (XAttribute a in element.Attributes().Where(a => !a.IsNamespaceDeclaration && a.Name != X + "Class" && a.Name != X + "Key"))
@@ -74,7 +70,7 @@ namespace System.Windows
             object item = Activator.CreateInstance(TypeOf(element.Name.Namespace, element.Name.LocalName, root));
             if (item is Storyboard storyboard)
                 storyboard.Scope = root as FrameworkElement;
-            Fill(item, element, root);
+            Load(item, element, root);
             object value = property.GetValue(o);
             if (value is IDictionary dictionary)
                 dictionary.Add((string)element.Attribute(X + "Key") ?? (string)element.Attribute(X + "Name"), item);
