@@ -117,7 +117,7 @@ namespace System.Windows.Media.Animation
         {
             foreach (DoubleAnimation animation in this.Children)
             {
-                object target = animation.Target ?? this.Scope.FindName(animation.TargetName ?? this.TargetName) ?? this.Target;
+                object target = animation.Target ?? this.Scope.FindName(animation.TargetName ?? this.TargetName);
                 // "(UIElement.Projection).(PlaneProjection.RotationY)" is read as "Projection.RotationY".
                 string[] steps = Regex.Replace((animation.TargetProperty ?? this.TargetProperty).Path, @"\(\w+\.(\w+)\)", "$1").Split('.');
                 foreach (string step in steps.Take(steps.Length - 1))
