@@ -14,17 +14,17 @@ namespace FruitGame
             InitializeComponent();
         }
 
-        private void rect11_Click(object sender, RoutedEventArgs e)
+        private void easy_Click(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new Uri("/GamePage.xaml?Level=Easy", UriKind.Relative));
         }
 
-        private void rect12_Click(object sender, RoutedEventArgs e)
+        private void medium_Click(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new Uri("/GamePage.xaml?Level=Medium", UriKind.Relative));
         }
 
-        private void rect13_Click(object sender, RoutedEventArgs e)
+        private void expert_Click(object sender, RoutedEventArgs e)
         {
             NavigationService.Navigate(new Uri("/GamePage.xaml?Level=Expert", UriKind.Relative));
         }

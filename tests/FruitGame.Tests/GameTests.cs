@@ -53,9 +53,9 @@ namespace FruitGame.Tests
         }
 
         [Theory]
-        [InlineData("rect11", 3, 4)]
-        [InlineData("rect12", 4, 5)]
-        [InlineData("rect13", 4, 7)]
+        [InlineData("easy", 3, 4)]
+        [InlineData("medium", 4, 5)]
+        [InlineData("expert", 4, 7)]
         public void ChoosingLevelLaysOutCoveredPairs(string button, int rows, int columns)
         {
             Tap(button);
@@ -71,7 +71,7 @@ namespace FruitGame.Tests
         [Fact]
         public void TappingTurnsCoversAndRemovesMatchingPairs()
         {
-            Tap("rect11");
+            Tap("easy");
             List<string[]> pairs = Pairs();
             Tap(pairs[0][0]);
             Assert.Equal(90, Rotation(pairs[0][0]));
@@ -101,7 +101,7 @@ namespace FruitGame.Tests
         [Fact]
         public void LastPairOpensResultWithTimeTurnsAndLevel()
         {
-            Tap("rect11");
+            Tap("easy");
             GamePage game = (GamePage)this.app.RootFrame.Content;
             foreach (string[] pair in Pairs())
             {
@@ -115,7 +115,7 @@ namespace FruitGame.Tests
         [Fact]
         public void TickCountsSecondsSinceTheGameBegan()
         {
-            Tap("rect11");
+            Tap("easy");
             Thread.Sleep(1200);
             Dispatcher.Pump();
             Assert.Equal("00:01", Find<TextBlock>("tick").Text);
@@ -124,7 +124,7 @@ namespace FruitGame.Tests
         [Fact]
         public void HomeReturnsToMainPageWhereBackEndsTheApp()
         {
-            Tap("rect11");
+            Tap("easy");
             Tap("home");
             Assert.IsType<MainPage>(this.app.RootFrame.Content);
             Assert.False(this.app.RootFrame.PressBack());
