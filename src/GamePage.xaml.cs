@@ -35,7 +35,7 @@ namespace FruitGame
         private bool bAnimRotateCard;
         private bool bAnimRotateCard2;
 
-        DateTime dtStar = DateTime.Now;
+        DateTime dtStart = DateTime.Now;
 
         public GamePage()
         {
@@ -106,7 +106,7 @@ namespace FruitGame
         }
         private void dt_Tick(object sender, EventArgs e)
         {
-            TimeSpan ts = DateTime.Now.Subtract(dtStar);
+            TimeSpan ts = DateTime.Now.Subtract(dtStart);
             if (ts.TotalMinutes < 60)
             {
                 tick.Text = ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
