@@ -188,7 +188,7 @@ namespace FruitGame
             BorderStatus bs = new BorderStatus();
             bs.border = b;
             bs.sb = getAvailableSB();
-            Storyboard.SetTarget(bs.sb.Children[0] as DoubleAnimation, b.Projection);
+            Storyboard.SetTarget(bs.sb.Children[0], b.Projection);
             return bs;
         }
         private void createAndEnqUIE(UIElement uie)
@@ -208,7 +208,7 @@ namespace FruitGame
         {
             this.sbFlipBack.Stop();
             Storyboard.SetTargetName(this.sbFlipBack, b.Name);
-            Storyboard.SetTarget(this.sbFlipBack.Children[0] as DoubleAnimation, b.Projection);
+            Storyboard.SetTarget(this.sbFlipBack.Children[0], b.Projection);
             this.sbFlipBack.Begin();
         }
         private void removeBorder(Border b, Border b2)
@@ -289,7 +289,7 @@ namespace FruitGame
             if (sender != null)
             {
                 DoubleAnimation da = sender as DoubleAnimation;
-                switch(((String)((DependencyObject)da).GetValue(FrameworkElement.NameProperty)))
+                switch((String)da.GetValue(FrameworkElement.NameProperty))
                 {
                     case "sbRotateCardAnim":
                         setStoryBoardActive(this.sbRotateCard, false);

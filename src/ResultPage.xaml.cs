@@ -30,7 +30,7 @@ namespace FruitGame
                 this.tickResult.Text = gameTickTime;
                 this.tick.Text = gameTickTime;
                 string[] arrTickTime = gameTickTime.Split(':');
-                long totalTickTime = (((Int16.Parse(arrTickTime[0])) * 60) + (Int16.Parse(arrTickTime[1])));
+                long totalTickTime = Int16.Parse(arrTickTime[0]) * 60 + Int16.Parse(arrTickTime[1]);
                 if (gameLevel.Equals("Easy"))
                 {
                     if (Int16.Parse(gameTurns) < 25 && totalTickTime < 45)
